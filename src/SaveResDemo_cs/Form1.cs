@@ -188,6 +188,8 @@ namespace SaveAndRes_CS
 				BindingContext[m_dataSet,"Employees"];
 			m_bmbEmployees.ItemChanged += 
 				new ItemChangedEventHandler(this.CurrentChanged);
+			m_bmbEmployees.ListChanged += 
+				new System.ComponentModel.ListChangedEventHandler(this.CurrentChanged);
 			// End added statement
 
 			// Added for Save-and-Resume
@@ -274,7 +276,7 @@ namespace SaveAndRes_CS
 		}
 
 		private void CurrentChanged(object sender, 
-			System.Windows.Forms.ItemChangedEventArgs e)
+			System.EventArgs e)
 		{
 			RefreshAppUI();
 		}
