@@ -111,6 +111,7 @@ namespace SaveAndRes_CS.Tests
 				Assert.Equal(2, changes.Count);
 				Assert.Equal("Sales Representative", changes[0]["title"]);
 				Assert.Equal("Hide Changes", form.Controls["btnViewChanges"].Text);
+				Assert.True(Enabled(form, "gridChanges"));
 				Click(form, "btnViewChanges");
 				Assert.Null(((DataGrid)form.Controls["gridChanges"]).DataSource);
 			}

@@ -300,6 +300,7 @@ namespace SaveAndRes_CS
 				DataView dv = dt.DefaultView;
 				dv.RowStateFilter = DataViewRowState.Added | DataViewRowState.Deleted | DataViewRowState.ModifiedOriginal;
 				gridChanges.DataSource = dv;
+				gridChanges.Enabled = m_isReviewingChanges;
 			}
 			else
 			{
