@@ -264,14 +264,12 @@ namespace SaveAndRes_CS
 		private void SetReconcileInfo()
 		{
 			DataRow[] rowError; 
-			string strRowError;
 
 			// Show if any row is failed to apply to server
 			rowError = m_dataSet.Tables["Employees"].GetErrors();
 			foreach(DataRow row in rowError)
 			{
-				strRowError = row.RowState.ToString() +  " row. Failed." ;
-				row.RowError = strRowError;
+				row.RowError = row.RowState.ToString() + " row. Failed.";
 			}
 		}
 
